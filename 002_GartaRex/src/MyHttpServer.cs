@@ -149,6 +149,12 @@ namespace GartaRex
                     DataResult dr1 = l.Operation(lockInfo);
                     p.outputStream.WriteLine("LOCKBACK(" + JsonTool.ObjectToJsonWithJsonNet(dr1) + ")");
                 }
+                if (newParameterArr["Locktype"].ToString().Trim() == "proUSB_V9")
+                {
+                    Lock_proUSB_V9 l = new Lock_proUSB_V9();
+                    DataResult dr1 = l.Operation(lockInfo);
+                    p.outputStream.WriteLine("LOCKBACK(" + JsonTool.ObjectToJsonWithJsonNet(dr1) + ")");
+                }
                 if (newParameterArr["Locktype"].ToString().Trim() == "TongChuang_V36")
                 {
                     Lock_TongChuang_V36 l = new Lock_TongChuang_V36();

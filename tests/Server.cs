@@ -1,0 +1,49 @@
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using GartaRex;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace GartaRex.Tests
+{
+    // MyHttpServer on a free loopback port, started as Main starts it; Get sends one real request.
+    static class Server
+    {
+        static readonly int port = Start();
+
+        static int Start()
+        {
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int free = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            Thread thread = new Thread(new MyHttpServer(free).listen);
+            thread.IsBackground = true;
+            thread.Start();
+            Thread.Sleep(300);
+            return free;
+        }
+
+        public static string Get(string target)
+        {
+            using (TcpClient client = new TcpClient("127.0.0.1", port))
+            {
+                NetworkStream stream = client.GetStream();
+                byte[] request = Encoding.ASCII.GetBytes("GET " + target + " HTTP/1.0\r\n\r\n");
+                stream.Write(request, 0, request.Length);
+                return new StreamReader(stream, Encoding.UTF8).ReadToEnd();
+            }
+        }
+
+        public static string Body(string target)
+        {
+            string response = Get(target);
+            Assert.StartsWith("HTTP/1.0 200 OK\r\n", response);
+            return response.Substring(response.IndexOf("\r\n\r\n") + 4);
+        }
+    }
+}
