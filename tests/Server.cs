@@ -4,6 +4,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using GartaRex;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -44,6 +45,15 @@ namespace GartaRex.Tests
             string response = Get(target);
             Assert.StartsWith("HTTP/1.0 200 OK\r\n", response);
             return response.Substring(response.IndexOf("\r\n\r\n") + 4);
+        }
+
+        // The DataResult inside a JSONP answer such as IDCBACK({...}).
+        public static JObject Jsonp(string callback, string target)
+        {
+            string body = Body(target);
+            Assert.StartsWith(callback + "(", body);
+            Assert.EndsWith(")\n", body);
+            return JObject.Parse(body.Substring(callback.Length + 1, body.Length - callback.Length - 3));
         }
     }
 }
