@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using OBROVIK_COM;
 using MideRo;
@@ -21,7 +22,7 @@ namespace CALDEZO
         public static extern int Buzzer(byte flagusb, int sc);
 
         [DllImport("proRFL.dll")]
-        public static extern int GetGuestLockNoByCardDataStr(int dlscoid, string carddata, string lockno);
+        public static extern int GetGuestLockNoByCardDataStr(int dlscoid, string carddata, StringBuilder lockno);
 
         [DllImport("proRFL.dll")]
         public static extern int CardErase(byte flagusb, int coid, string carddata);
@@ -92,10 +93,11 @@ namespace CALDEZO
                         {
                             //读卡
                             card.RoomNO = "";
-                            // A .NET string is passed where the library writes output, and the
-                            // result is never copied back. RoomNO therefore stays empty after this
-                            // read.
-                            i = GetGuestLockNoByCardDataStr(int.Parse(card.CoID), "", card.RoomNO);
+                            // The library writes the room into lockno, which is copied back into
+                            // RoomNO.
+                            StringBuilder lockno = new StringBuilder();
+                            i = GetGuestLockNoByCardDataStr(int.Parse(card.CoID), "", lockno);
+                            card.RoomNO = lockno.ToString().Trim();
 
                             Thread.Sleep(800);
 

@@ -1,0 +1,70 @@
+using System.IO;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace GartaRex.Tests
+{
+    public class LockTests
+    {
+        // A LOCK request with every field MyHttpServer reads.
+        public static string Target(string lockType, string openTag, string room, string debug = "0")
+        {
+            return "/?type=LOCK&Locktype=" + lockType + "&OpenTag=" + openTag + "&RoomNO=" + room + "&Debug=" + debug
+                + "&Path=C%3A%5CLOCK&Port=1&CoID=1&Soft=30&Version=5&HotelPwd=123456&ReaderType=1&DBServer=localhost"
+                + "&DBUsername=sa&DBPassword=pw&Hall=01&FloorNO=01&Lift=01&BeginTime=202612131200&EndTime=202612141200"
+                + "&Newflag=1&Breakfast=0";
+        }
+
+        static JObject Lock(string lockType, string openTag, string room)
+        {
+            return Server.Jsonp("LOCKBACK", Target(lockType, openTag, room));
+        }
+
+        // MK, RK, XK, RK on the one card lying on the encoder. clearedRoom null: the class cannot parse the
+        // cleared card, and the request ends with an empty answer.
+        [Theory]
+        [InlineData("Adel_FH335", "0101", 18, "")]
+        [InlineData("Adel_V75", "0102", 18, "")]
+        [InlineData("Aierj_proUSB_V9", "0103", 1, "")]
+        [InlineData("HongZhiAn", "0104", 1, "")]
+        [InlineData("proUSB_V9", "010203", 1, "\0\0\0\0\0\0")]
+        [InlineData("BaLing_V10", "010200101", 0, null)]
+        [InlineData("BenZhi_V10", "01020101", -5, "00000000")]
+        [InlineData("Btlock57L", "0105", 0, "0000")]
+        [InlineData("Btlock57L_DB", "0106", 15, "")]
+        public void MakeReadClearRead(string lockType, string room, int clearedStatus, string clearedRoom)
+        {
+            Assert.Equal(0, (int)Lock(lockType, "MK", room)["resultStauts"]);
+
+            JObject read = Lock(lockType, "RK", "");
+            Assert.Equal(0, (int)read["resultStauts"]);
+            Assert.Equal(room, (string)read["resultData"]["RoomNO"]);
+
+            Assert.Equal(0, (int)Lock(lockType, "XK", "")["resultStauts"]);
+
+            if (clearedRoom == null)
+            {
+                Assert.Equal("", Server.Body(Target(lockType, "RK", "")));
+                return;
+            }
+            JObject cleared = Lock(lockType, "RK", "");
+            Assert.Equal(clearedStatus, (int)cleared["resultStauts"]);
+            Assert.Equal(clearedRoom, (string)cleared["resultData"]["RoomNO"]);
+        }
+
+        [Fact]
+        public void BenZhiTakesThePortFromLockConfigIni()
+        {
+            string ini = "D:\\SYS\\DoorLock\\LockConfig.ini";
+            File.WriteAllText(ini, "; lock\n[SYS]\n Port = COM7 \n");
+            try
+            {
+                Assert.Equal("COM7", (string)Lock("BenZhi_V10", "MK", "01020101")["resultData"]["Port"]);
+            }
+            finally
+            {
+                File.Delete(ini);
+            }
+        }
+    }
+}
