@@ -32,6 +32,12 @@ namespace GartaRex.Tests
         [InlineData("BenZhi_V10", "01020101", -5, "00000000")]
         [InlineData("Btlock57L", "0105", 0, "0000")]
         [InlineData("Btlock57L_DB", "0106", 15, "")]
+        [InlineData("HLG_V8", "0107", 1, "")]
+        [InlineData("JinWei_V98", "0108", 1, "")]
+        [InlineData("KeXing_200601", "201203", 0, "0")]
+        [InlineData("OuBiTe_V1", "011203", -9, "")]
+        [InlineData("TongChuang_V36", "0109", 7, "")]
+        [InlineData("YangGe_V33", "0110", -3, "")]
         public void MakeReadClearRead(string lockType, string room, int clearedStatus, string clearedRoom)
         {
             Assert.Equal(0, (int)Lock(lockType, "MK", room)["resultStauts"]);
@@ -50,6 +56,15 @@ namespace GartaRex.Tests
             JObject cleared = Lock(lockType, "RK", "");
             Assert.Equal(clearedStatus, (int)cleared["resultStauts"]);
             Assert.Equal(clearedRoom, (string)cleared["resultData"]["RoomNO"]);
+        }
+
+        [Fact]
+        public void YangGeDebugShowsTheRawRoom()
+        {
+            Lock("YangGe_V33", "MK", "0111");
+            JObject read = Server.Jsonp("LOCKBACK", Target("YangGe_V33", "RK", "", "1"));
+            Assert.Equal(999, (int)read["resultStauts"]);
+            Assert.Equal("调试模式：锁号：0111", (string)read["resultDesc"]);
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace CALDEZO
         public static extern int WriteGuestCard2(string GuestName, int GuestCardType, string pcRoomNo, string pcBeginTime, string pcEndTime, int GetCardNo);
 
         [DllImport("es200601.dll")]
-        public static extern int ReadCardData2(int GetCardType, int GetCardN, int GuestBatchID, int RoomNo, string Begintime, string Endtime);
+        public static extern int ReadCardData2(int GetCardType, int GetCardN, int GuestBatchID, ref int RoomNo, string Begintime, string Endtime);
 
         [DllImport("es200601.dll")]
         public static extern int CloseDatabase();
@@ -57,10 +57,9 @@ namespace CALDEZO
                     }
                     if (card.OpenTag == "RK")
                     {
-                        // roomNO is passed by value as an int, so the call cannot change it;
-                        // RoomNO always comes back as "0" whatever the card holds.
+                        // The driver writes the card's room into roomNO as a number.
                         int roomNO = 0;
-                        ret = ReadCardData2(0, 0, 0, roomNO, null, null);
+                        ret = ReadCardData2(0, 0, 0, ref roomNO, null, null);
                         card.RoomNO = roomNO.ToString().Trim();
                     }
                     if (card.OpenTag == "XK")
