@@ -25,7 +25,18 @@ namespace GartaRex.Tests
             Thread thread = new Thread(new MyHttpServer(free).listen);
             thread.IsBackground = true;
             thread.Start();
-            Thread.Sleep(300);
+            for (int tries = 0; tries < 100; tries++)
+            {
+                try
+                {
+                    new TcpClient("127.0.0.1", free).Close();
+                    break;
+                }
+                catch (SocketException)
+                {
+                    Thread.Sleep(100);
+                }
+            }
             return free;
         }
 
