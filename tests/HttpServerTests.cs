@@ -18,6 +18,15 @@ namespace GartaRex.Tests
         }
 
         [Fact]
+        public void OnlyTheHotelsPageIsAnswered()
+        {
+            string target = "/?type=IDC&IDCtype=JL_IDR210";
+            Assert.Equal("", Server.Get(target, "http://pms.hotel.test.other.example/"));
+            Assert.Equal("", Server.Get(target, null));
+            Assert.StartsWith("IDCBACK(", Server.Body(target));
+        }
+
+        [Fact]
         public void UnknownOpenTagGetsEmptyDataResult()
         {
             string body = Server.Body(LockTests.Target("HLG_V8", "NONE", "0101"));

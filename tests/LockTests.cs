@@ -59,6 +59,13 @@ namespace GartaRex.Tests
         }
 
         [Fact]
+        public void ValuesReachTheLockDecoded()
+        {
+            string target = Target("Adel_FH335", "MK", "0101").Replace("EndTime=202612141200", "EndTime=2026-12-14%2012%3A00");
+            Assert.Equal("2026-12-14 12:00", (string)Server.Jsonp("LOCKBACK", target)["resultData"]["EndTime"]);
+        }
+
+        [Fact]
         public void YangGeDebugShowsTheRawRoom()
         {
             Lock("YangGe_V33", "MK", "0111");

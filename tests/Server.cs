@@ -22,7 +22,7 @@ namespace GartaRex.Tests
             probe.Start();
             int free = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            Thread thread = new Thread(new MyHttpServer(free).listen);
+            Thread thread = new Thread(new MyHttpServer(free, "http://pms.hotel.test").listen);
             thread.IsBackground = true;
             thread.Start();
             for (int tries = 0; tries < 100; tries++)
@@ -40,12 +40,15 @@ namespace GartaRex.Tests
             return free;
         }
 
-        public static string Get(string target)
+        // A request sent from the page referer (none when null), as a browser sends a script include;
+        // by default the hotel's page, whose address the server was started with.
+        public static string Get(string target, string referer = "http://pms.hotel.test/frontdesk.html")
         {
             using (TcpClient client = new TcpClient("127.0.0.1", port))
             {
                 NetworkStream stream = client.GetStream();
-                byte[] request = Encoding.ASCII.GetBytes("GET " + target + " HTTP/1.0\r\n\r\n");
+                string header = referer == null ? "" : "Referer: " + referer + "\r\n";
+                byte[] request = Encoding.ASCII.GetBytes("GET " + target + " HTTP/1.0\r\n" + header + "\r\n");
                 stream.Write(request, 0, request.Length);
                 return new StreamReader(stream, Encoding.UTF8).ReadToEnd();
             }

@@ -12,13 +12,21 @@ namespace GartaRex
 {
     public class MyHttpServer : HttpServer
     {
-        public MyHttpServer(int port)
+        //酒店网页的地址（如 http://pms.hotel/），只回答从它发出的请求
+        private string origin;
+
+        public MyHttpServer(int port, string origin)
             : base(port)
-        { }
+        { this.origin = origin; }
 
         public override void handleGETRequest(HttpProcessor p)
         {
             Console.WriteLine("request: {0}", p.http_url.Split('?')[0]);
+            //其他网页拿不到身份证和房卡数据，也不能制卡、清卡：不回答
+            if (origin == null || p.http_referer == null || !p.http_referer.StartsWith(origin.TrimEnd('/') + "/"))
+            {
+                return;
+            }
             string[] parameterArr = p.http_url.Split('?');
             string[] itemArr = parameterArr[1].Split('&');
             p.writeSuccess();
@@ -26,7 +34,7 @@ namespace GartaRex
             foreach (string item in itemArr)
             {
                 string[] param = item.Split('=');
-                newParameterArr.Add(param[0], param[1]);
+                newParameterArr[param[0]] = param.Length > 1 ? HttpUtility.UrlDecode(param[1]) : "";
             }
 
             if (newParameterArr["type"].ToString() == "IDC")
@@ -56,21 +64,21 @@ namespace GartaRex
             {
                 DataResult dr = new DataResult();
                 CardInfo_Lock lockInfo = new CardInfo_Lock();
-                lockInfo.Path = HttpUtility.UrlDecode(newParameterArr["Path"].ToString().Trim().ToUpper());
+                lockInfo.Path = newParameterArr["Path"].ToString().Trim().ToUpper();
                 lockInfo.Port = newParameterArr["Port"].ToString().Trim();
                 lockInfo.CoID = newParameterArr["CoID"].ToString().Trim();
                 lockInfo.Soft = newParameterArr["Soft"].ToString().Trim();
                 lockInfo.Version = newParameterArr["Version"].ToString().Trim();
                 lockInfo.HotelPwd = newParameterArr["HotelPwd"].ToString().Trim();
                 lockInfo.ReaderType = newParameterArr["ReaderType"].ToString().Trim();
-                lockInfo.Server = HttpUtility.UrlDecode(newParameterArr["DBServer"].ToString().Trim().ToUpper());
+                lockInfo.Server = newParameterArr["DBServer"].ToString().Trim().ToUpper();
                 lockInfo.Username = newParameterArr["DBUsername"].ToString().Trim();
                 lockInfo.Password = newParameterArr["DBPassword"].ToString().Trim();
                 lockInfo.Debug = newParameterArr["Debug"].ToString().Trim();
                 lockInfo.RoomNO = newParameterArr["RoomNO"].ToString().Trim();
                 lockInfo.Hall = newParameterArr["Hall"].ToString().Trim();
                 lockInfo.FloorNO = newParameterArr["FloorNO"].ToString().Trim();
-                lockInfo.Lift = HttpUtility.UrlDecode(newParameterArr["Lift"].ToString().Trim().ToUpper());
+                lockInfo.Lift = newParameterArr["Lift"].ToString().Trim().ToUpper();
                 lockInfo.BeginTime = newParameterArr["BeginTime"].ToString().Trim();
                 lockInfo.EndTime = newParameterArr["EndTime"].ToString().Trim();
                 lockInfo.Newflag = newParameterArr["Newflag"].ToString().Trim();

@@ -17,6 +17,7 @@ namespace OBROVIK_COM
         private int content_length;
 
         public string http_url;
+        public string http_referer;
         public StreamWriter outputStream;
 
         public HttpProcessor(TcpClient socket, HttpServer srv)
@@ -81,16 +82,21 @@ namespace OBROVIK_COM
             http_url = tokens[1];
         }
 
-        //读到空行为止，只记下Content-Length
+        //读到空行为止，只记下Content-Length和Referer（发出请求的网页）
         private void readHeaders()
         {
             string line;
             while ((line = readLine()) != null && line != "")
             {
                 int separator = line.IndexOf(':');
-                if (separator > 0 && line.Substring(0, separator).Trim().Equals("Content-Length", StringComparison.OrdinalIgnoreCase))
+                string name = separator > 0 ? line.Substring(0, separator).Trim() : "";
+                if (name.Equals("Content-Length", StringComparison.OrdinalIgnoreCase))
                 {
                     content_length = int.Parse(line.Substring(separator + 1).Trim());
+                }
+                if (name.Equals("Referer", StringComparison.OrdinalIgnoreCase))
+                {
+                    http_referer = line.Substring(separator + 1).Trim();
                 }
             }
         }
