@@ -32,8 +32,21 @@ int Syn_SetNationType(int iType) { return 0; }
 int Syn_SetSexType(int iType) { return 0; }
 int Syn_SetBornType(int iType) { return 0; }
 int Syn_SetPhotoName(int iType) { return 0; }
-int Syn_StartFindIDCard(int iPort, unsigned char **pucIIN, int iIfOpen) { return 0; }
-int Syn_SelectIDCard(int iPort, unsigned char **pucIIN, int iIfOpen) { return 0; }
+/* Find and select write the card's bytes into the class's buffers (4 and 8 bytes): here the first
+ * four and the last eight characters of the ID number. No card: -1 and nothing written. */
+static int card_bytes(unsigned char *buffer, int size, int last)
+{
+    card_fields card;
+    size_t n;
+    if (!card_read(card))
+        return -1;
+    n = strlen(card[CARD_ID]);
+    memcpy(buffer, card[CARD_ID] + (last && n > (size_t)size ? n - size : 0), n < (size_t)size ? n : (size_t)size);
+    return 0;
+}
+
+int Syn_StartFindIDCard(int iPort, unsigned char *pucIIN, int iIfOpen) { return card_bytes(pucIIN, 4, 0); }
+int Syn_SelectIDCard(int iPort, unsigned char *pucSN, int iIfOpen) { return card_bytes(pucSN, 8, 1); }
 
 int Syn_ReadMsg(int iPort, int iIfOpen, CardMsg_XZX *pIDCardData)
 {

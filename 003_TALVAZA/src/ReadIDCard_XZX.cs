@@ -36,10 +36,10 @@ namespace TALVAZA
         public static extern int Syn_SetPhotoName(int iType);
 
         [DllImport(@"SynIDCardAPI.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public static extern int Syn_StartFindIDCard(int iPort, ref byte[] pucIIN, int iIfOpen);
+        public static extern int Syn_StartFindIDCard(int iPort, byte[] pucIIN, int iIfOpen);
 
         [DllImport(@"SynIDCardAPI.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
-        public static extern int Syn_SelectIDCard(int iPort, ref byte[] pucIIN, int iIfOpen);
+        public static extern int Syn_SelectIDCard(int iPort, byte[] pucIIN, int iIfOpen);
 
         [DllImport(@"SynIDCardAPI.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Unicode)]
         public static extern int Syn_ReadMsg(int iPort, int iIfOpen, ref CardMsg_XZX  pIDCardData);
@@ -167,9 +167,9 @@ namespace TALVAZA
             {
                 // The find and select results are not checked; only Syn_ReadMsg decides success.
                 // The short sleeps give the reader time between steps.
-                Syn_StartFindIDCard(1001, ref PUCIIN, 0);
+                Syn_StartFindIDCard(1001, PUCIIN, 0);
                 System.Threading.Thread.Sleep(10);
-                Syn_SelectIDCard(1001, ref PUCSN, 0);
+                Syn_SelectIDCard(1001, PUCSN, 0);
                 System.Threading.Thread.Sleep(10);
                 // iIfOpen 0 is passed because the port was already opened above.
                 int syn_read_msg = Syn_ReadMsg(1001, 0, ref iDCardData);//读卡
