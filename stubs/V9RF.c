@@ -15,7 +15,7 @@ int Buzzer(int sc)
 }
 
 int WriteGuestCardA(int dlscoid, unsigned char cardno, unsigned char dai, unsigned char llock,
-                    const char *EDate, const char *RoomNo, const char *cardhexstr)
+                    const char *EDate, const char *RoomNo, char *cardhexstr)
 {
     card.made = 1;
     snprintf(card.room, sizeof card.room, "%s", RoomNo);

@@ -22,14 +22,17 @@ namespace CALDEZO
         public static extern int Buzzer(byte flagusb, int sc);
 
         [DllImport("proRFL.dll")]
+        public static extern int ReadCard(byte flagusb, StringBuilder carddata);
+
+        [DllImport("proRFL.dll")]
         public static extern int GetGuestLockNoByCardDataStr(int dlscoid, string carddata, StringBuilder lockno);
 
         [DllImport("proRFL.dll")]
-        public static extern int CardErase(byte flagusb, int coid, string carddata);
+        public static extern int CardErase(byte flagusb, int coid, StringBuilder carddata);
 
         [DllImport("proRFL.dll")]
         public static extern int GuestCard(byte flagusb, int dlscoid, byte cardno, byte dai,
-            byte llock, byte pdoors, string BDate, string EDate, string RoomNo, string cardhexstr);
+            byte llock, byte pdoors, string BDate, string EDate, string RoomNo, StringBuilder cardhexstr);
 
         #endregion
 
@@ -64,58 +67,71 @@ namespace CALDEZO
                     // the reported status.
                     if (i == 0)
                     {
-                        if (card.OpenTag == "MK")
+                        try
                         {
-                            //制卡
-
-                            card.BeginTime = DateTime.ParseExact(card.BeginTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
-                            // The inputs must be exactly yyyyMMddHHmm or ParseExact throws. For
-                            // example, "201901011200" becomes "2019-01-01 12:00:00". The card
-                            // keeps the reformatted strings.
-                            card.EndTime = DateTime.ParseExact(card.EndTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
-
-                            string str1 = "";
-                            if (card.Newflag == "1")
+                            if (card.OpenTag == "MK")
                             {
-                                // The fourth argument is 1 for a new card and 0 for a duplicate.
-                                // Every other byte is the same in both calls.
-                                i = GuestCard(1, int.Parse(card.CoID), 0, 1, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, str1);
+                                //制卡
+
+                                card.BeginTime = DateTime.ParseExact(card.BeginTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
+                                // The inputs must be exactly yyyyMMddHHmm or ParseExact throws. For
+                                // example, "201901011200" becomes "2019-01-01 12:00:00". The card
+                                // keeps the reformatted strings.
+                                card.EndTime = DateTime.ParseExact(card.EndTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
+
+                                // The library writes the card's data into str1.
+                                StringBuilder str1 = new StringBuilder(128);
+                                if (card.Newflag == "1")
+                                {
+                                    // The fourth argument is 1 for a new card and 0 for a duplicate.
+                                    // Every other byte is the same in both calls.
+                                    i = GuestCard(1, int.Parse(card.CoID), 0, 1, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, str1);
+                                }
+                                else
+                                {
+                                    i = GuestCard(1, int.Parse(card.CoID), 0, 0, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, str1);
+                                }
+                                Thread.Sleep(800);
+
                             }
-                            else
+
+                            if (card.OpenTag == "RK")
                             {
-                                i = GuestCard(1, int.Parse(card.CoID), 0, 0, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, str1);
+                                //读卡
+                                card.RoomNO = "";
+                                // The card is read first; the library then takes the room out of that
+                                // card data into lockno, which is copied back into RoomNO.
+                                StringBuilder carddata = new StringBuilder(128);
+                                StringBuilder lockno = new StringBuilder();
+                                i = ReadCard(1, carddata);
+                                if (i == 0)
+                                {
+                                    i = GetGuestLockNoByCardDataStr(int.Parse(card.CoID), carddata.ToString(), lockno);
+                                }
+                                card.RoomNO = lockno.ToString().Trim();
+
+                                Thread.Sleep(800);
+
                             }
-                            Thread.Sleep(800);
 
+                            if (card.OpenTag == "XK")
+                            {
+                                //清卡，库把卡数据写回这里
+                                i = CardErase(1, int.Parse(card.CoID), new StringBuilder(128));
+
+
+                                Thread.Sleep(800);
+                            }
+
+                            // The beep follows every operation that passed initialisation.
+                            Buzzer(1, 50);
                         }
-
-                        if (card.OpenTag == "RK")
+                        finally
                         {
-                            //读卡
-                            card.RoomNO = "";
-                            // The library writes the room into lockno, which is copied back into
-                            // RoomNO.
-                            StringBuilder lockno = new StringBuilder();
-                            i = GetGuestLockNoByCardDataStr(int.Parse(card.CoID), "", lockno);
-                            card.RoomNO = lockno.ToString().Trim();
-
-                            Thread.Sleep(800);
-
+                            // CloseUSB runs after every operation that passed initialisation, also
+                            // when a value fails to parse.
+                            CloseUSB(1);
                         }
-
-                        if (card.OpenTag == "XK")
-                        {
-                            //清卡
-                            i = CardErase(1, int.Parse(card.CoID), "");
-
-
-                            Thread.Sleep(800);
-                        }
-
-                        // The beep and CloseUSB run after every operation that passed
-                        // initialisation.
-                        Buzzer(1, 50);
-                        CloseUSB(1);
                     }
                     ret.resultData = card;
                     ret.resultStauts = i;

@@ -25,14 +25,17 @@ namespace CALDEZO
         public static extern int Buzzer(byte flagusb, int sc);
 
         [DllImport("proRFL.dll")]
+        public static extern int ReadCard(byte flagusb, StringBuilder carddata);
+
+        [DllImport("proRFL.dll")]
         public static extern int GetGuestLockNoByCardDataStr(int dlscoid, string carddata, StringBuilder lockno);
 
         [DllImport("proRFL.dll")]
-        public static extern int CardErase(byte flagusb,int coid, string carddata);
+        public static extern int CardErase(byte flagusb,int coid, StringBuilder carddata);
 
         [DllImport("proRFL.dll")]
         public static extern int GuestCard(byte flagusb,int dlscoid, byte cardno, byte dai, byte llock,
-                                            byte pdoors, string BDate, string EDate, string RoomNo, string cardhexstr);
+                                            byte pdoors, string BDate, string EDate, string RoomNo, StringBuilder cardhexstr);
 
         public DataResult Operation(CardInfo_Lock card)
         {
@@ -51,49 +54,62 @@ namespace CALDEZO
                 Thread.Sleep(400);
                 if (ret == 0)//完成串口初始化
                 {
-                    if (card.OpenTag == "MK")
+                    try
                     {
-                        // Converts "yyyyMMddHHmm" to "yyyy-MM-dd HH:mm:ss", e.g. "202405011400"
-                        // becomes "2024-05-01 14:00:00"; any other input format throws
-                        // FormatException.
-                        card.BeginTime = System.DateTime.ParseExact(card.BeginTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
-                        card.EndTime = System.DateTime.ParseExact(card.EndTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
-                        String cardhexstr = "";
-                        if (card.Newflag == "1")
+                        if (card.OpenTag == "MK")
                         {
-							// The fourth argument (dai) is 1 for a new card and 0 for a copy; this
-							// is the only difference between the two calls.
-							ret = GuestCard(1, int.Parse(card.CoID), 0, 1, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, cardhexstr);
-						}
-						else
-						{
-							ret = GuestCard(1, int.Parse(card.CoID), 0, 0, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, cardhexstr);
-						}
-                        Thread.Sleep(800);
-                    }
-                    if (card.OpenTag == "RK")
-                    {
-                        card.RoomNO = "";
-                        // The card data string is empty, so the room number comes from whatever
-                        // the library reads on its own.
-                        ret = GetGuestLockNoByCardDataStr(int.Parse(card.CoID), "", roomNO);
-                        if (roomNO.Length > 0)
-                        {
-                            card.RoomNO = roomNO.ToString().Trim();
+                            // Converts "yyyyMMddHHmm" to "yyyy-MM-dd HH:mm:ss", e.g. "202405011400"
+                            // becomes "2024-05-01 14:00:00"; any other input format throws
+                            // FormatException.
+                            card.BeginTime = System.DateTime.ParseExact(card.BeginTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
+                            card.EndTime = System.DateTime.ParseExact(card.EndTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
+                            // The library writes the card's data into cardhexstr.
+                            StringBuilder cardhexstr = new StringBuilder(128);
+                            if (card.Newflag == "1")
+                            {
+								// The fourth argument (dai) is 1 for a new card and 0 for a copy; this
+								// is the only difference between the two calls.
+								ret = GuestCard(1, int.Parse(card.CoID), 0, 1, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, cardhexstr);
+							}
+							else
+							{
+								ret = GuestCard(1, int.Parse(card.CoID), 0, 0, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, cardhexstr);
+							}
+                            Thread.Sleep(800);
                         }
-                        Thread.Sleep(800);
+                        if (card.OpenTag == "RK")
+                        {
+                            card.RoomNO = "";
+                            // The card is read first; the library then takes the room out of that card
+                            // data.
+                            StringBuilder carddata = new StringBuilder(128);
+                            ret = ReadCard(1, carddata);
+                            if (ret == 0)
+                            {
+                                ret = GetGuestLockNoByCardDataStr(int.Parse(card.CoID), carddata.ToString(), roomNO);
+                            }
+                            if (roomNO.Length > 0)
+                            {
+                                card.RoomNO = roomNO.ToString().Trim();
+                            }
+                            Thread.Sleep(800);
+                        }
+                        if (card.OpenTag == "XK")
+                        {
+                            //清卡，库把卡数据写回这里
+                            ret = CardErase(1,int.Parse(card.CoID), new StringBuilder(128));
+                            Thread.Sleep(800);
+                        }
+
+                        // The buzzer sounds for success and failure alike.
+                        Buzzer(1, 20);
                     }
-                    if (card.OpenTag == "XK")
+                    finally
                     {
-                        ret = CardErase(1,int.Parse(card.CoID), "");
-                        Thread.Sleep(800);
+                        // The USB device is closed after every operation, also when a value fails to
+                        // parse.
+                        CloseUSB(1);
                     }
-
-                    // The buzzer sounds for success and failure alike, then the USB device is
-                    // closed.
-                    Buzzer(1, 20);
-
-                    CloseUSB(1);
                 }
 
                 resultData.resultData = card;

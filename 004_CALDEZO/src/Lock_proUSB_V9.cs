@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using OBROVIK_COM;
 using MideRo;
@@ -18,7 +19,7 @@ namespace CALDEZO
         public static extern int CardEraseA(int coid, byte[] carddata);
 
         [DllImport("V9RF.dll")]
-        public static extern int WriteGuestCardA(int dlscoid, byte cardno, byte dai, byte llock, string EDate, string RoomNo, string cardhexstr);
+        public static extern int WriteGuestCardA(int dlscoid, byte cardno, byte dai, byte llock, string EDate, string RoomNo, StringBuilder cardhexstr);
 
 
 
@@ -62,7 +63,8 @@ namespace CALDEZO
                         {
                             //制卡
                             card.EndTime = card.EndTime.Substring(2, 10);
-                            string str1 = "";
+                            // The library writes the card's data into str1.
+                            StringBuilder str1 = new StringBuilder(128);
                             if (card.Newflag == "1")
                             {
                                 // The third byte is 1 for a new card and 0 for a duplicate. The
