@@ -1,6 +1,7 @@
 /* Stand-in for MFDLL.dll, the driver of the BaLing V10 card encoder (a device), called by
  * CALDEZO.Lock_BaLing_V10. This driver answers 1 for success (the class folds 1 into 0). It holds the
- * one guest card lying on the encoder: the card data string makecard is given, and its number. */
+ * one guest card lying on the encoder: the card data string makecard is given, and its number. The
+ * port stays in use from MakeCardOpenPort to MakeCardClosePort; InitSoft needs a software path. */
 #include <stdio.h>
 #include <string.h>
 
@@ -9,19 +10,24 @@ static struct {
     char data[151];
 } card;
 static unsigned int last_no;
+static int port_open;
 
 int InitSoft(const char *SoftPath)
 {
-    return 1;
+    return SoftPath != NULL && SoftPath[0] != 0;
 }
 
 int MakeCardOpenPort(int port)
 {
+    if (port_open)
+        return -11; /* 端口正在使用 */
+    port_open = 1;
     return 1;
 }
 
 int MakeCardClosePort(int port)
 {
+    port_open = 0;
     return 1;
 }
 

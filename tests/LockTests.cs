@@ -20,15 +20,14 @@ namespace GartaRex.Tests
             return Server.Jsonp("LOCKBACK", Target(lockType, openTag, room));
         }
 
-        // MK, RK, XK, RK on the one card lying on the encoder. clearedRoom null: the class cannot parse the
-        // cleared card, and the request ends with an empty answer.
+        // MK, RK, XK, RK on the one card lying on the encoder.
         [Theory]
         [InlineData("Adel_FH335", "0101", 18, "")]
         [InlineData("Adel_V75", "0102", 18, "")]
         [InlineData("Aierj_proUSB_V9", "0103", 1, "")]
         [InlineData("HongZhiAn", "0104", 1, "")]
         [InlineData("proUSB_V9", "010203", 1, "\0\0\0\0\0\0")]
-        [InlineData("BaLing_V10", "010200101", 0, null)]
+        [InlineData("BaLing_V10", "010200101", -3, "")]
         [InlineData("BenZhi_V10", "01020101", -5, "00000000")]
         [InlineData("Btlock57L", "0105", 0, "0000")]
         [InlineData("Btlock57L_DB", "0106", 15, "")]
@@ -48,11 +47,6 @@ namespace GartaRex.Tests
 
             Assert.Equal(0, (int)Lock(lockType, "XK", "")["resultStauts"]);
 
-            if (clearedRoom == null)
-            {
-                Assert.Equal("", Server.Body(Target(lockType, "RK", "")));
-                return;
-            }
             JObject cleared = Lock(lockType, "RK", "");
             Assert.Equal(clearedStatus, (int)cleared["resultStauts"]);
             Assert.Equal(clearedRoom, (string)cleared["resultData"]["RoomNO"]);
@@ -63,6 +57,16 @@ namespace GartaRex.Tests
         {
             string target = Target("Adel_FH335", "MK", "0101").Replace("EndTime=202612141200", "EndTime=2026-12-14%2012%3A00");
             Assert.Equal("2026-12-14 12:00", (string)Server.Jsonp("LOCKBACK", target)["resultData"]["EndTime"]);
+        }
+
+        // The encoder's port is closed again whatever fails after it opened, so the next card can be made.
+        [Fact]
+        public void BaLingReportsAFailedInitAndClosesThePort()
+        {
+            JObject noSoftware = Server.Jsonp("LOCKBACK", Target("BaLing_V10", "MK", "010200101").Replace("Path=C%3A%5CLOCK", "Path="));
+            Assert.Equal(-10, (int)noSoftware["resultStauts"]);
+            Assert.Equal("", Server.Body(Target("BaLing_V10", "MK", "0102")));
+            Assert.Equal(0, (int)Lock("BaLing_V10", "MK", "010200101")["resultStauts"]);
         }
 
         [Fact]

@@ -62,8 +62,7 @@ namespace CALDEZO
                 if (card.OpenTag == "MK" || card.OpenTag == "RK" || card.OpenTag == "XK")
                 {
 
-                    // The result of InitSoft is checked only together with the port result below.
-                    // If it fails, the port stays open because MakeCardClosePort is skipped.
+                    // The result of InitSoft is checked together with the port result below.
                     bool s = InitSoft(card.Path);
                     //初始化
                     i = MakeCardOpenPort(int.Parse(card.Port));
@@ -76,67 +75,82 @@ namespace CALDEZO
 
                     if (s && i == 0)
                     {
-                        if (card.OpenTag == "MK")
+                        try
                         {
-                            //制卡
-
-                            CardData = "B" + card.RoomNO.Substring(0, 2);
-                            // RoomNO must be at least 9 characters, or Substring throws. The first
-                            // 2 characters are the building, the next 2 the floor and the next 5
-                            // the room. For example, "010200101" gives "B01|F02|R00101".
-                            CardData = CardData + "|F" + card.RoomNO.Substring(2, 2);
-                            CardData = CardData + "|R" + card.RoomNO.Substring(4, 5);
-                            CardData += "|S00|Y00|A00";
-                            // Nothing has been read into CardNo yet, so "|C" is followed by an
-                            // empty card number.
-                            CardData = CardData + "|C" + CardNo.ToString();
-                            // Characters 2 to 11 of yyyyMMddHHmm are used, dropping the century.
-                            // For example, "201901011200" becomes "1901011200".
-                            CardData = CardData + "|I" + card.BeginTime.Substring(2, 10) + "|O" + card.EndTime.Substring(2, 10);
-                            Data.Append(CardData);
-
-                            // Both branches make the card the same way.
-                            if (card.Newflag == "1")
+                            if (card.OpenTag == "MK")
                             {
-                                i = makecard(0, Data);
+                                //制卡
+
+                                CardData = "B" + card.RoomNO.Substring(0, 2);
+                                // RoomNO must be at least 9 characters, or Substring throws. The first
+                                // 2 characters are the building, the next 2 the floor and the next 5
+                                // the room. For example, "010200101" gives "B01|F02|R00101".
+                                CardData = CardData + "|F" + card.RoomNO.Substring(2, 2);
+                                CardData = CardData + "|R" + card.RoomNO.Substring(4, 5);
+                                CardData += "|S00|Y00|A00";
+                                // Nothing has been read into CardNo yet, so "|C" is followed by an
+                                // empty card number.
+                                CardData = CardData + "|C" + CardNo.ToString();
+                                // Characters 2 to 11 of yyyyMMddHHmm are used, dropping the century.
+                                // For example, "201901011200" becomes "1901011200".
+                                CardData = CardData + "|I" + card.BeginTime.Substring(2, 10) + "|O" + card.EndTime.Substring(2, 10);
+                                Data.Append(CardData);
+
+                                // Both branches make the card the same way.
+                                if (card.Newflag == "1")
+                                {
+                                    i = makecard(0, Data);
+                                }
+                                else
+                                {
+                                    i = makecard(0, Data);
+                                }
                             }
-                            else
+
+                            if (card.OpenTag == "RK")
                             {
-                                i = makecard(0, Data);
+                                //读卡
+                                card.RoomNO = "";
+                                StringBuilder Data1 = new StringBuilder(100);
+                                int num = 0;
+                                i = decodedata(Data1);
+                                // The card data is parsed only when it was decoded (0 or 1).
+                                if (i == 0 || i == 1)
+                                {
+                                    CardData2 = Data1.ToString();
+                                    // The fields are found by marker. A missing marker gives -1 and reads
+                                    // from index 1. A string that is too short throws.
+                                    num = CardData2.IndexOf("|B");
+                                    card.RoomNO = CardData2.Substring(num + 2, 2);
+                                    num = CardData2.IndexOf("|F");
+                                    card.RoomNO = card.RoomNO + CardData2.Substring(num + 2, 2);
+                                    num = CardData2.IndexOf("|R");
+                                    card.RoomNO = card.RoomNO + CardData2.Substring(num + 2, 5);
+                                }
+
+                            }
+
+                            if (card.OpenTag == "XK")
+                            {
+                                //清卡
+                                i = GetCardNo(CardNo);
+                                // The GetCardNo result is overwritten, so a failed number read shows
+                                // only through CancleCard.
+                                i = CancleCard(CardNo);
                             }
                         }
-
-                        if (card.OpenTag == "RK")
+                        finally
                         {
-                            //读卡
-                            card.RoomNO = "";
-                            StringBuilder Data1 = new StringBuilder(100);
-                            int num = 0;
-                            i = decodedata(Data1);
-                            CardData2 = Data1.ToString();
-                            // The fields are found by marker. A missing marker gives -1 and reads
-                            // from index 1. A string that is too short throws.
-                            num = CardData2.IndexOf("|B");
-                            card.RoomNO = CardData2.Substring(num + 2, 2);
-                            num = CardData2.IndexOf("|F");
-                            card.RoomNO = card.RoomNO + CardData2.Substring(num + 2, 2);
-                            num = CardData2.IndexOf("|R");
-                            card.RoomNO = card.RoomNO + CardData2.Substring(num + 2, 5);
-
+                            //发卡机关闭，卡数据有误抛出异常时也关闭
+                            int s1 = MakeCardClosePort(int.Parse(card.Port));
                         }
-
-                        if (card.OpenTag == "XK")
-                        {
-                            //清卡
-                            i = GetCardNo(CardNo);
-                            // The GetCardNo result is overwritten, so a failed number read shows
-                            // only through CancleCard.
-                            i = CancleCard(CardNo);
-                        }
-
-
-                        //发卡机关闭
-                        int s1 = MakeCardClosePort(int.Parse(card.Port));
+                    }
+                    else if (i == 0)
+                    {
+                        // InitSoft failed: no card operation runs, the port is closed again and the
+                        // failure is reported.
+                        MakeCardClosePort(int.Parse(card.Port));
+                        i = -10;
                     }
 
                     // The card call can also return 1 for success, so it is folded into 0 here as
