@@ -1,6 +1,7 @@
 /* Stand-in for libInterfaceT307V10.dll, the driver of the BenZhi T307 V10 card encoder (a device),
  * called by CALDEZO.Lock_BenZhi_V10 (cdecl). Success is 0; a failure is a negative code, which
- * GetLastErrno answers until the next call. It holds the one guest card lying on the encoder. */
+ * GetLastErrno answers until the next call. It holds the one guest card lying on the encoder; the
+ * driver is made only on a named port. */
 #include <stdlib.h>
 #include <string.h>
 
@@ -25,6 +26,10 @@ static int answer(int code)
 
 void *DriverCreate(const char *pinCode, const char *regCode, const char *portName, int flags)
 {
+    if (portName == NULL || portName[0] == 0) {
+        answer(-2); /* 打开串口错误 */
+        return NULL;
+    }
     last_errno = 0;
     return malloc(1); /* the handle holds nothing: the card is the encoder's */
 }

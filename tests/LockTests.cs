@@ -79,6 +79,14 @@ namespace GartaRex.Tests
         }
 
         [Fact]
+        public void BenZhiReportsTheDriverThatWasNotMade()
+        {
+            JObject result = Server.Jsonp("LOCKBACK", Target("BenZhi_V10", "MK", "01020101").Replace("&Port=1&", "&Port=&"));
+            Assert.Equal(-2, (int)result["resultStauts"]);
+            Assert.Equal("打开串口错误", (string)result["resultDesc"]);
+        }
+
+        [Fact]
         public void BenZhiTakesThePortFromLockConfigIni()
         {
             string ini = "D:\\SYS\\DoorLock\\LockConfig.ini";

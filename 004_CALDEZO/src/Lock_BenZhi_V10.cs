@@ -214,82 +214,90 @@ namespace CALDEZO
                 
 
                 // CoID and HotelPwd are passed as the pin code and registration code. A zero
-                // handle skips every card call, but the result is still filled in.
+                // handle skips every card call, and the driver's last error is reported.
                 dref = DriverCreate(card.CoID, card.HotelPwd, card.Port, 0);
 
-                if (dref != System.IntPtr.Zero)
+                try
                 {
-                    if (card.OpenTag == "MK")
+                    if (dref != System.IntPtr.Zero)
                     {
-                        //制卡
-                        Info.nCardType = 1;
-                        // BeginTime and EndTime must be yyyyMMddHHmm digits. For example,
-                        // "201901011200" gives 2019, 1, 1, 12 and 0.
-                        Info.BeginYear = int.Parse(card.BeginTime.Substring(0, 4));
-                        Info.BeginMonth = int.Parse(card.BeginTime.Substring(4, 2));
-                        Info.BeginDay = int.Parse(card.BeginTime.Substring(6, 2));
-                        Info.BeginHour = int.Parse(card.BeginTime.Substring(8, 2));
-                        Info.BeginMinute = int.Parse(card.BeginTime.Substring(10, 2));
-                        Info.BeginNum = 10; 
-                        // RoomNO must hold at least 8 digits: 2 for the building, 2 for the floor
-                        // and 4 for the room. For example, "01020101" gives building 1, floor 2
-                        // and room 101.
-                        Info.nBuildingID = int.Parse(card.RoomNO.Substring(0, 2));
-                        Info.nFloorID = int.Parse(card.RoomNO.Substring(2, 2));
-                        Info.nRoomID = int.Parse(card.RoomNO.Substring(4, 4));
-                        Info.EndYear = int.Parse(card.EndTime.Substring(0, 4));
-                        Info.EndMonth = int.Parse(card.EndTime.Substring(4, 2));
-                        Info.EndDay = int.Parse(card.EndTime.Substring(6, 2));
-                        Info.EndHour = int.Parse(card.EndTime.Substring(8, 2));
-                        Info.EndMinute = int.Parse(card.EndTime.Substring(10, 2));
-                        Info.Reserved1 = 0;
-                        Info.Reserved2 = 0;
-                        Info.Reserved3 = 0;
-                        // Only isReportLost differs between the two paths. It is 1 when Newflag is
-                        // "1" and 0 otherwise.
-                        if (card.Newflag == "1")
+                        if (card.OpenTag == "MK")
                         {
+                            //制卡
+                            Info.nCardType = 1;
+                            // BeginTime and EndTime must be yyyyMMddHHmm digits. For example,
+                            // "201901011200" gives 2019, 1, 1, 12 and 0.
+                            Info.BeginYear = int.Parse(card.BeginTime.Substring(0, 4));
+                            Info.BeginMonth = int.Parse(card.BeginTime.Substring(4, 2));
+                            Info.BeginDay = int.Parse(card.BeginTime.Substring(6, 2));
+                            Info.BeginHour = int.Parse(card.BeginTime.Substring(8, 2));
+                            Info.BeginMinute = int.Parse(card.BeginTime.Substring(10, 2));
+                            Info.BeginNum = 10; 
+                            // RoomNO must hold at least 8 digits: 2 for the building, 2 for the floor
+                            // and 4 for the room. For example, "01020101" gives building 1, floor 2
+                            // and room 101.
+                            Info.nBuildingID = int.Parse(card.RoomNO.Substring(0, 2));
+                            Info.nFloorID = int.Parse(card.RoomNO.Substring(2, 2));
+                            Info.nRoomID = int.Parse(card.RoomNO.Substring(4, 4));
+                            Info.EndYear = int.Parse(card.EndTime.Substring(0, 4));
+                            Info.EndMonth = int.Parse(card.EndTime.Substring(4, 2));
+                            Info.EndDay = int.Parse(card.EndTime.Substring(6, 2));
+                            Info.EndHour = int.Parse(card.EndTime.Substring(8, 2));
+                            Info.EndMinute = int.Parse(card.EndTime.Substring(10, 2));
+                            Info.Reserved1 = 0;
+                            Info.Reserved2 = 0;
+                            Info.Reserved3 = 0;
+                            // Only isReportLost differs between the two paths. It is 1 when Newflag is
+                            // "1" and 0 otherwise.
+                            if (card.Newflag == "1")
+                            {
                            
-                            Info.isReportLost = 1;
-                            i = CreateGuestCard(dref, ref Info);
+                                Info.isReportLost = 1;
+                                i = CreateGuestCard(dref, ref Info);
+                            }
+                            else
+                            {
+                           
+                                Info.isReportLost = 0;
+                                i = CreateGuestCard(dref, ref Info);
+                            }
                         }
-                        else
+
+                        if (card.OpenTag == "RK")
                         {
-                           
-                            Info.isReportLost = 0;
-                            i = CreateGuestCard(dref, ref Info);
+                            card.RoomNO = "";
+                            //读卡
+                            i = ReadCardInfo(dref, ref Info);
+                            // This rebuilds the 8-digit format that the card-making path parses. For
+                            // example, building 1, floor 2 and room 101 become "01020101".
+                            string j1 = Info.nBuildingID.ToString().PadLeft(2, '0');
+                            string j2 = Info.nFloorID.ToString().PadLeft(2, '0');
+                            string j3 = Info.nRoomID.ToString().PadLeft(4, '0');
+                            card.RoomNO = j1 + j2 + j3;
                         }
-                    }
 
-                    if (card.OpenTag == "RK")
+                        if (card.OpenTag == "XK")
+                        {
+                            //清卡
+                            i = DestroyGuestCard(dref);
+                        }
+
+                    }
+                    else
                     {
-                        card.RoomNO = "";
-                        //读卡
-                        i = ReadCardInfo(dref, ref Info);
-                        // This rebuilds the 8-digit format that the card-making path parses. For
-                        // example, building 1, floor 2 and room 101 become "01020101".
-                        string j1 = Info.nBuildingID.ToString().PadLeft(2, '0');
-                        string j2 = Info.nFloorID.ToString().PadLeft(2, '0');
-                        string j3 = Info.nRoomID.ToString().PadLeft(4, '0');
-                        card.RoomNO = j1 + j2 + j3;
+                        i = GetLastErrno();
                     }
-
-                    if (card.OpenTag == "XK")
-                    {
-                        //清卡
-                        i = DestroyGuestCard(dref);
-                    }
-
+                }
+                finally
+                {
+                    // The handle is released even when it is zero, also when a value fails to parse.
+                    DriverRefDeallocate(dref);
                 }
 
                 ret.resultData = card;
                 ret.resultStauts = i;
-                // The message comes from the driver's last error, taken as an absolute value, not
-                // from i. Status and message can therefore describe different results.
-                ret.resultDesc = GetErrorText(Math.Abs(GetLastErrno()));
-                // The handle is released even when it is zero. It is released after the last-error
-                // read so that the error is taken first.
-                DriverRefDeallocate(dref);
+                // The message is that of the status, taken as an absolute value.
+                ret.resultDesc = GetErrorText(Math.Abs(i));
             }
             
             return ret;
