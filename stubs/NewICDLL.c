@@ -22,12 +22,12 @@ int IssueData(const char *sData, const char *CNum, int nBeepFlag)
     return 0;
 }
 
-/* sData is the class's StringBuilder of default capacity (16, and the terminator): the data is cut */
+/* sData is the class's StringBuilder of capacity 256: the whole record goes there */
 int ReadData(char *sData, const char *CNum, int nBeepFlag)
 {
     if (card[0] == 0)
         return 7; /* 新卡 */
-    snprintf(sData, 17, "%s", card);
+    strcpy(sData, card);
     return 0;
 }
 

@@ -37,7 +37,7 @@ namespace CALDEZO
         {
             int r = 0;
             DataResult dataResult = new DataResult();
-            StringBuilder buffer = new StringBuilder();
+            StringBuilder buffer = new StringBuilder(256);
             string strOper = "";
 
             // Only the tags MK, RK and XK are handled; any other tag returns a DataResult that is
@@ -73,8 +73,7 @@ namespace CALDEZO
                         strOper = "";
                         string roomNO = "";
                         int s = 0;
-                        // The StringBuilder is created with default capacity, so the library
-                        // writes into whatever buffer the marshaller provides.
+                        // The library writes the whole card record into buffer (256 characters).
                         r = ReadData(buffer, "", 1);
                         if (buffer.Length > 0)
                         {
