@@ -198,52 +198,59 @@ namespace CALDEZO
                 // then reported directly through GetErrorText.
                 if (i == 0)
                 {
-                    if (card.OpenTag == "MK")
+                    try
                     {
-                        // STIME is the begin and end strings joined with no separator. For
-                        // example, "201901011200" + "201901021200" gives one 24-character period.
-                        string T = card.BeginTime + card.EndTime;
-                        // Only "1" issues a new key. Any other Newflag value, including null,
-                        // issues a duplicate.
-                        if (card.Newflag == "1")
+                        if (card.OpenTag == "MK")
                         {
-                            // This call throws if Breakfast is null or not an integer, and it
-                            // throws before the result is filled or EndSession runs. The card
-                            // number is passed as null so the encoder supplies it.
-                            i = NewKey(card.RoomNO, "010203", T, null, null, 1, 0, null, int.Parse(card.Breakfast), null, null, card.Lift, 0);
+                            // STIME is the begin and end strings joined with no separator. For
+                            // example, "201901011200" + "201901021200" gives one 24-character period.
+                            string T = card.BeginTime + card.EndTime;
+                            // Only "1" issues a new key. Any other Newflag value, including null,
+                            // issues a duplicate.
+                            if (card.Newflag == "1")
+                            {
+                                // This call throws if Breakfast is null or not an integer, and it
+                                // throws before the result is filled; EndSession still runs. The card
+                                // number is passed as null so the encoder supplies it.
+                                i = NewKey(card.RoomNO, "010203", T, null, null, 1, 0, null, int.Parse(card.Breakfast), null, null, card.Lift, 0);
+                            }
+                            else
+                            {
+                                i = DupKey(card.RoomNO, "010203", T, null, null, 1, 0, null, int.Parse(card.Breakfast), null, null, card.Lift, 0);
+                            }
                         }
-                        else
+
+                        if (card.OpenTag == "RK")
                         {
-                            i = DupKey(card.RoomNO, "010203", T, null, null, 1, 0, null, int.Parse(card.Breakfast), null, null, card.Lift, 0);
+                            // The room is cleared first so that a failed read returns an empty RoomNO
+                            // rather than the caller's input.
+                            card.RoomNO = "";
+                            i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref num, 0, 0, 0);
+                            // The room is copied only when the vendor wrote something. Trim removes
+                            // any padding the encoder adds.
+                            if (cardno.Length > 0)
+                            {
+                                card.RoomNO = cardno.ToString().Trim();
+                            }
+                        }
+
+                        if (card.OpenTag == "XK")
+                        {
+                            // This read exists only to obtain the card number in num. The card is
+                            // erased only when the read succeeded; otherwise the read's code is kept.
+                            i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref  num, 0, 0, 0);
+                            if (i == 0)
+                            {
+                                i = EraseCard(num, "", "", "");
+                            }
                         }
                     }
-
-                    if (card.OpenTag == "RK")
+                    finally
                     {
-                        // The room is cleared first so that a failed read returns an empty RoomNO
-                        // rather than the caller's input.
-                        card.RoomNO = "";
-                        i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref num, 0, 0, 0);
-                        // The room is copied only when the vendor wrote something. Trim removes
-                        // any padding the encoder adds.
-                        if (cardno.Length > 0)
-                        {
-                            card.RoomNO = cardno.ToString().Trim();
-                        }
+                        // EndSession runs after every operation that passed Init, whatever that
+                        // operation returned or threw.
+                        EndSession();
                     }
-
-                    if (card.OpenTag == "XK")
-                    {
-                        // This read exists only to obtain the card number in num. Its result code
-                        // is overwritten by EraseCard, so a failed read shows only as the erase
-                        // result.
-                        i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref  num, 0, 0, 0);
-                        i = EraseCard(num, "", "", "");
-                    }
-
-                    // EndSession runs after every operation that passed Init, whatever that
-                    // operation returned.
-                    EndSession();
                 }
 
                 ret.resultData = card;

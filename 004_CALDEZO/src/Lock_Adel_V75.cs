@@ -141,50 +141,60 @@ namespace CALDEZO
                     // code becomes the reported status.
                     if (i == 0)
                     {
-                        if (card.OpenTag == "MK")
+                        try
                         {
-                            // The begin and end strings are concatenated into one STIME argument
-                            // with no separator.
-                            string T = card.BeginTime + card.EndTime;
-                            // Any Newflag other than "1", including null, makes a duplicate key.
-                            if (card.Newflag == "1")
+                            if (card.OpenTag == "MK")
                             {
-                                // In this signature LIFT comes before OVERFLAG and CARDNO is an
-                                // int, so arguments cannot be copied from the FH335 call order.
-                                // This call throws on a null or non-numeric Breakfast before any
-                                // result is set.
-                                i = NewKey(card.RoomNO, "010203", T, null, null, "06", 1, int.Parse(card.Breakfast), 0, null, null);
+                                // The begin and end strings are concatenated into one STIME argument
+                                // with no separator.
+                                string T = card.BeginTime + card.EndTime;
+                                // Any Newflag other than "1", including null, makes a duplicate key.
+                                if (card.Newflag == "1")
+                                {
+                                    // In this signature LIFT comes before OVERFLAG and CARDNO is an
+                                    // int, so arguments cannot be copied from the FH335 call order.
+                                    // This call throws on a null or non-numeric Breakfast before any
+                                    // result is set; EndSession still runs.
+                                    i = NewKey(card.RoomNO, "010203", T, null, null, "06", 1, int.Parse(card.Breakfast), 0, null, null);
+                                }
+                                else
+                                {
+                                    i = DupKey(card.RoomNO, "010203", T, null, null, "06", 1, int.Parse(card.Breakfast), 0, null, null);
+                                }
                             }
-                            else
-                            {
-                                i = DupKey(card.RoomNO, "010203", T, null, null, "06", 1, int.Parse(card.Breakfast), 0, null, null);
-                            }
-                        }
 
-                        if (card.OpenTag == "RK")
+                            if (card.OpenTag == "RK")
+                            {
+                                // Cleared so that a failed read leaves RoomNO empty rather than
+                                // echoing the input.
+                                card.RoomNO = "";
+                                i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref num, 0, 0);
+                                if (cardno.Length > 0)
+                                {
+                                    card.RoomNO = cardno.ToString().Trim();
+                                }
+                            }
+
+                            if (card.OpenTag == "XK")
+                            {
+                                // The read supplies the card number in num for EraseCard. The card is
+                                // erased only when the read succeeded; otherwise the read's code is kept.
+                                i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref  num, 0, 0);
+                                if (i == 0)
+                                {
+                                    i = EraseCard(num, "", "");
+                                }
+                            }
+
+                            // The beep runs after every operation that passed Init, whether it
+                            // succeeded or failed. Its return value is ignored.
+                            Reader_Beep(16);
+                        }
+                        finally
                         {
-                            // Cleared so that a failed read leaves RoomNO empty rather than
-                            // echoing the input.
-                            card.RoomNO = "";
-                            i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref num, 0, 0);
-                            if (cardno.Length > 0)
-                            {
-                                card.RoomNO = cardno.ToString().Trim();
-                            }
+                            // EndSession runs after every operation that passed Init, also when it threw.
+                            EndSession();
                         }
-
-                        if (card.OpenTag == "XK")
-                        {
-                            // The read supplies the card number in num for EraseCard. Only the
-                            // erase result is kept as the status.
-                            i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref  num, 0, 0);
-                            i = EraseCard(num, "", "");
-                        }
-
-                        // The beep and EndSession run after every operation that passed Init,
-                        // whether it succeeded or failed. Their return values are ignored.
-                        Reader_Beep(16);
-                        EndSession();
                     }
                     ret.resultData = card;
                     ret.resultStauts = i;

@@ -52,41 +52,46 @@ namespace CALDEZO
 
                 if (ret == 0)//完成串口初始化
                 {
-                    if (card.OpenTag == "MK")
+                    try
                     {
-                        // The time string is BeginTime and EndTime joined with nothing between,
-                        // e.g. "202405011400" + "202405031200" gives one 24-character string.
-                        string s_timestr = card.BeginTime + card.EndTime;                        
-                        if (card.Newflag == "1")
+                        if (card.OpenTag == "MK")
                         {
-                            // overflag is 1 for a new key and 0 for a duplicate; the null
-                            // arguments leave common door, lift floor, holder and ID unset.
-                            ret = NewKey(int.Parse(card.Port), card.RoomNO, null, null, s_timestr, null, null, int.Parse(card.Breakfast), 1, 0);
+                            // The time string is BeginTime and EndTime joined with nothing between,
+                            // e.g. "202405011400" + "202405031200" gives one 24-character string.
+                            string s_timestr = card.BeginTime + card.EndTime;                        
+                            if (card.Newflag == "1")
+                            {
+                                // overflag is 1 for a new key and 0 for a duplicate; the null
+                                // arguments leave common door, lift floor, holder and ID unset.
+                                ret = NewKey(int.Parse(card.Port), card.RoomNO, null, null, s_timestr, null, null, int.Parse(card.Breakfast), 1, 0);
+                            }
+                            else
+                            {
+                                ret = DupKey(int.Parse(card.Port), card.RoomNO, null, null, s_timestr, null, null, int.Parse(card.Breakfast), 0, 0);
+                            }
                         }
-                        else
+                        if (card.OpenTag == "RK")
                         {
-                            ret = DupKey(int.Parse(card.Port), card.RoomNO, null, null, s_timestr, null, null, int.Parse(card.Breakfast), 0, 0);
+                            card.RoomNO = "";
+                            // Only the RoomNo output is a StringBuilder; the other outputs are passed
+                            // as null strings, so nothing else comes back.
+                            ret = ReadKeyCard(int.Parse(card.Port), roomNO, null, null, null, null, null, 0, 0, int.Parse(card.Breakfast));
+                            if (roomNO.Length > 0)
+                            {
+                                card.RoomNO = roomNO.ToString().Trim();
+                            }
+                        }
+                        if (card.OpenTag == "XK")
+                        {
+                            ret = EraseKeyCard(int.Parse(card.Port), 0);
                         }
                     }
-                    if (card.OpenTag == "RK")
+                    finally
                     {
-                        card.RoomNO = "";
-                        // Only the RoomNo output is a StringBuilder; the other outputs are passed
-                        // as null strings, so nothing else comes back.
-                        ret = ReadKeyCard(int.Parse(card.Port), roomNO, null, null, null, null, null, 0, 0, int.Parse(card.Breakfast));
-                        if (roomNO.Length > 0)
-                        {
-                            card.RoomNO = roomNO.ToString().Trim();
-                        }
+                        // The session is closed for every tag once it was opened, also when a value
+                        // fails to parse, so the next request can start its own.
+                        EndSession();
                     }
-                    if (card.OpenTag == "XK")
-                    {
-                        ret = EraseKeyCard(int.Parse(card.Port), 0);
-                    }
-
-                    // The session is closed for every tag once it was opened, so the next request
-                    // can start its own.
-                    EndSession();
                 }
 
                 resultData.resultData = card;

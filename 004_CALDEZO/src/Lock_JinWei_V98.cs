@@ -54,42 +54,47 @@ namespace CALDEZO
                 
                 if (ret == 0)//完成串口初始化
                 {
-                    if (card.OpenTag == "MK")
+                    try
                     {
-                        // BeginTime and EndTime are joined directly into one string with no
-                        // separator.
-                        string s_timestr = card.BeginTime + card.EndTime;
-                        if (card.Newflag == "1")
+                        if (card.OpenTag == "MK")
                         {
-                            // overflag is 1 for a new key and 0 for a duplicate; Gate, holder and
-                            // ID are passed as null.
-                            ret = NewKey(int.Parse(card.Port), card.RoomNO, null, s_timestr, null, null, int.Parse(card.Breakfast), 1, 0);
+                            // BeginTime and EndTime are joined directly into one string with no
+                            // separator.
+                            string s_timestr = card.BeginTime + card.EndTime;
+                            if (card.Newflag == "1")
+                            {
+                                // overflag is 1 for a new key and 0 for a duplicate; Gate, holder and
+                                // ID are passed as null.
+                                ret = NewKey(int.Parse(card.Port), card.RoomNO, null, s_timestr, null, null, int.Parse(card.Breakfast), 1, 0);
+                            }
+                            else
+                            {
+                                ret = DupKey(int.Parse(card.Port), card.RoomNO, null, s_timestr, null, null, int.Parse(card.Breakfast), 0, 0);
+                            }
                         }
-                        else
+                        if (card.OpenTag == "RK")
                         {
-                            ret = DupKey(int.Parse(card.Port), card.RoomNO, null, s_timestr, null, null, int.Parse(card.Breakfast), 0, 0);
+                            card.RoomNO = "";
+                            ret = ReadKeyCard(int.Parse(card.Port), roomNO, null, null, null, null, 0, 0, int.Parse(card.Breakfast));
+                            if (roomNO.Length > 0)
+                            {
+                                card.RoomNO = roomNO.ToString().Trim();
+                            }
                         }
-                    }
-                    if (card.OpenTag == "RK")
-                    {
-                        card.RoomNO = "";
-                        ret = ReadKeyCard(int.Parse(card.Port), roomNO, null, null, null, null, 0, 0, int.Parse(card.Breakfast));
-                        if (roomNO.Length > 0)
+                        if (card.OpenTag == "XK")
                         {
-                            card.RoomNO = roomNO.ToString().Trim();
+                            ret = EraseKeyCard(int.Parse(card.Port), 0);
                         }
-                    }
-                    if (card.OpenTag == "XK")
-                    {
-                        ret = EraseKeyCard(int.Parse(card.Port), 0);
-                    }
 
-                    //提示一下声音
-                    BeepControl(int.Parse(card.Port), ret);
-
-                    // The session is closed only after the beep, since the beep is sent on the
-                    // same port.
-                    EndSession();
+                        //提示一下声音
+                        BeepControl(int.Parse(card.Port), ret);
+                    }
+                    finally
+                    {
+                        // The session is closed only after the beep, since the beep is sent on the
+                        // same port; also when a value fails to parse.
+                        EndSession();
+                    }
                 }
 
                 resultData.resultData = card;

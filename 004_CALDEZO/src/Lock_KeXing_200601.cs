@@ -38,39 +38,44 @@ namespace CALDEZO
 
                 if (ret == 0)
                 {
-                    if (card.OpenTag == "MK")
+                    try
                     {
-                        // Keeps the ten characters after the first two, e.g. "202405011400"
-                        // becomes "2405011400"; a shorter input throws.
-                        card.BeginTime = card.BeginTime.Substring(2, 10);
-                        card.EndTime = card.EndTime.Substring(2, 10);
-                        if (card.Newflag == "1")
+                        if (card.OpenTag == "MK")
                         {
-                            // The second argument is 1 for a new card and 0 for a copy; no guest
-                            // name is passed.
-                            ret = WriteGuestCard2(null, 1, card.RoomNO, card.BeginTime, card.EndTime, 0);
+                            // Keeps the ten characters after the first two, e.g. "202405011400"
+                            // becomes "2405011400"; a shorter input throws.
+                            card.BeginTime = card.BeginTime.Substring(2, 10);
+                            card.EndTime = card.EndTime.Substring(2, 10);
+                            if (card.Newflag == "1")
+                            {
+                                // The second argument is 1 for a new card and 0 for a copy; no guest
+                                // name is passed.
+                                ret = WriteGuestCard2(null, 1, card.RoomNO, card.BeginTime, card.EndTime, 0);
+                            }
+                            else
+                            {
+                                ret = WriteGuestCard2(null, 0, card.RoomNO, card.BeginTime, card.EndTime, 0);
+                            }
                         }
-                        else
+                        if (card.OpenTag == "RK")
                         {
-                            ret = WriteGuestCard2(null, 0, card.RoomNO, card.BeginTime, card.EndTime, 0);
+                            // The driver writes the card's room into roomNO as a number.
+                            int roomNO = 0;
+                            ret = ReadCardData2(0, 0, 0, ref roomNO, null, null);
+                            card.RoomNO = roomNO.ToString().Trim();
+                        }
+                        if (card.OpenTag == "XK")
+                        {
+                            //000000代指空房
+                            ret = WriteGuestCard2(null, 1, "000000", null, null, 0);
                         }
                     }
-                    if (card.OpenTag == "RK")
+                    finally
                     {
-                        // The driver writes the card's room into roomNO as a number.
-                        int roomNO = 0;
-                        ret = ReadCardData2(0, 0, 0, ref roomNO, null, null);
-                        card.RoomNO = roomNO.ToString().Trim();
+                        // Runs for every tag once the database was opened, also when a time is too
+                        // short, so the database is not left open between requests.
+                        CloseDatabase();
                     }
-                    if (card.OpenTag == "XK")
-                    {
-                        //000000代指空房
-                        ret = WriteGuestCard2(null, 1, "000000", null, null, 0);
-                    }
-
-                    // Runs for every tag once the database was opened, so the database is not left
-                    // open between requests.
-                    CloseDatabase();
                 }
 
                 resultData.resultData = card;

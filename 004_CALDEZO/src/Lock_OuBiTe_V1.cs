@@ -47,60 +47,66 @@ namespace CALDEZO
 
                 if (ret == 0)
                 {
-                    if (card.OpenTag == "MK")
+                    try
                     {
-                        // RoomNO is split into a two-character building and a four-character room,
-                        // e.g. "011203" gives building "01" and room "1203"; fewer than six
-                        // characters throws ArgumentOutOfRangeException.
-                        string s_building = card.RoomNO.Substring(0, 2);
-                        card.RoomNO = card.RoomNO.Substring(2, 4);
+                        if (card.OpenTag == "MK")
+                        {
+                            // RoomNO is split into a two-character building and a four-character room,
+                            // e.g. "011203" gives building "01" and room "1203"; fewer than six
+                            // characters throws ArgumentOutOfRangeException.
+                            string s_building = card.RoomNO.Substring(0, 2);
+                            card.RoomNO = card.RoomNO.Substring(2, 4);
 
-                        // Converts "yyyyMMddHHmm" to "yyyy-MM-dd HH:mm:ss", so "202405011400"
-                        // becomes "2024-05-01 14:00:00".
-                        card.BeginTime = System.DateTime.ParseExact(card.BeginTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
-                            card.EndTime = System.DateTime.ParseExact(card.EndTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
+                            // Converts "yyyyMMddHHmm" to "yyyy-MM-dd HH:mm:ss", so "202405011400"
+                            // becomes "2024-05-01 14:00:00".
+                            card.BeginTime = System.DateTime.ParseExact(card.BeginTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
+                                card.EndTime = System.DateTime.ParseExact(card.EndTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
                         
-                        // New and copy requests make the same dv_write_card call, so Newflag makes
-                        // no difference for this lock.
-                        if (card.Newflag == "1")
-                        {
-							ret = dv_write_card(card.HotelPwd, s_building, card.RoomNO, "00", card.BeginTime, card.EndTime);
-							
+                            // New and copy requests make the same dv_write_card call, so Newflag makes
+                            // no difference for this lock.
+                            if (card.Newflag == "1")
+                            {
+								ret = dv_write_card(card.HotelPwd, s_building, card.RoomNO, "00", card.BeginTime, card.EndTime);
+								
+                            }
+                            else
+                            {
+                                ret = dv_write_card(card.HotelPwd, s_building, card.RoomNO, "00", card.BeginTime, card.EndTime);
+                            }
                         }
-                        else
+                        if (card.OpenTag == "RK")
                         {
-                            ret = dv_write_card(card.HotelPwd, s_building, card.RoomNO, "00", card.BeginTime, card.EndTime);
-                        }
-                    }
-                    if (card.OpenTag == "RK")
-                    {
-                        card.RoomNO = "";
-                        string strBuilding = "";
-                        // cardno is passed as both the card-number and the common-doors output, so
-                        // only building and room are used.
-                        ret = dv_read_card(card.HotelPwd, cardno, building, room, cardno, card.BeginTime, card.EndTime);
-                        if (building.Length > 0)
-                        {
-                            // The building is padded back to two digits so the room number has the
-                            // same building+room shape that MK splits.
-                            strBuilding = building.ToString().PadLeft(2, '0');
-                        }
-                        if (room.Length > 0)
-                        {
-                            // RoomNO is set only when a room was read; with no building returned
-                            // the result is just the room part.
-                            card.RoomNO = strBuilding + room.ToString().Trim();
-                        }
+                            card.RoomNO = "";
+                            string strBuilding = "";
+                            // cardno is passed as both the card-number and the common-doors output, so
+                            // only building and room are used.
+                            ret = dv_read_card(card.HotelPwd, cardno, building, room, cardno, card.BeginTime, card.EndTime);
+                            if (building.Length > 0)
+                            {
+                                // The building is padded back to two digits so the room number has the
+                                // same building+room shape that MK splits.
+                                strBuilding = building.ToString().PadLeft(2, '0');
+                            }
+                            if (room.Length > 0)
+                            {
+                                // RoomNO is set only when a room was read; with no building returned
+                                // the result is just the room part.
+                                card.RoomNO = strBuilding + room.ToString().Trim();
+                            }
 
+                        }
+                        if (card.OpenTag == "XK")
+                        {
+                            // cardno is still the empty StringBuilder created at the start, since
+                            // nothing in the XK path fills it before this call.
+                            ret = dv_delete_card(cardno);
+                        }
                     }
-                    if (card.OpenTag == "XK")
+                    finally
                     {
-                        // cardno is still the empty StringBuilder created at the start, since
-                        // nothing in the XK path fills it before this call.
-                        ret = dv_delete_card(cardno);
+                        // Disconnects once connected, also when the room or a time fails to parse.
+                        dv_disconnect();
                     }
-
-                    dv_disconnect();
                 }
                 resultData.resultData = card;
                 resultData.resultStauts = ret;
