@@ -142,7 +142,7 @@ namespace CALDEZO
                         finally
                         {
                             //发卡机关闭，卡数据有误抛出异常时也关闭
-                            int s1 = MakeCardClosePort(int.Parse(card.Port));
+                            MakeCardClosePort(int.Parse(card.Port));
                         }
                     }
                     else if (i == 0)

@@ -79,9 +79,9 @@ namespace CALDEZO
 								card.RoomNO, "0000", "00000001", card.BeginTime, card.EndTime);
                         }
 
-                        // The lift write's return code goes into retl and is never read, so a lift
-                        // failure does not change the status reported for the card write.
-                        int retl = Write_Guest_Lift(0, card.ReaderType, 0, card.HotelPwd, 1, 96, 97,
+                        // The lift write's return code is not read, so a lift failure does not
+                        // change the status reported for the card write.
+                        Write_Guest_Lift(0, card.ReaderType, 0, card.HotelPwd, 1, 96, 97,
 								97, card.BeginTime, card.EndTime, card.Lift);
                     }
                     if (card.OpenTag == "RK")

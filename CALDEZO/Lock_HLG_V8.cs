@@ -41,7 +41,6 @@ namespace CALDEZO
 
             DataResult resultData = new DataResult();
             StringBuilder roomNO = new StringBuilder();
-            StringBuilder s = new StringBuilder();
 
 
             if (card.OpenTag == "MK" || card.OpenTag == "RK" || card.OpenTag == "XK")

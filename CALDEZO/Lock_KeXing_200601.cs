@@ -62,7 +62,7 @@ namespace CALDEZO
                             // The driver writes the card's room into roomNO as a number.
                             int roomNO = 0;
                             ret = ReadCardData2(0, 0, 0, ref roomNO, null, null);
-                            card.RoomNO = roomNO.ToString().Trim();
+                            card.RoomNO = roomNO.ToString();
                         }
                         if (card.OpenTag == "XK")
                         {

@@ -62,7 +62,6 @@ namespace GartaRex
 
             if (newParameterArr["type"].ToString() == "LOCK")
             {
-                DataResult dr = new DataResult();
                 CardInfo_Lock lockInfo = new CardInfo_Lock();
                 lockInfo.Path = newParameterArr["Path"].ToString().Trim().ToUpper();
                 lockInfo.Port = newParameterArr["Port"].ToString().Trim();

@@ -77,8 +77,6 @@ namespace TALVAZA
 
         public Public_CardMsg ReadIDCard(int Port)
         {
-            DataResult result = new DataResult();
-
 
             //尝试连接读卡器
             int intTmp = ReadIDCard_HS.CVRSDK.CVR_InitComm(1001);

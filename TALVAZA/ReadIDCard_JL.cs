@@ -71,8 +71,6 @@ namespace TALVAZA
 
         public Public_CardMsg ReadIDCard(int Port)
         {
-            DataResult result = new DataResult();
-
             StringBuilder strname = new StringBuilder(31);//名字
             StringBuilder strsex = new StringBuilder(3);//性别
             StringBuilder strnation = new StringBuilder(10);//民族

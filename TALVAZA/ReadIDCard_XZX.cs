@@ -186,13 +186,13 @@ namespace TALVAZA
             }
             // Fields are read only after a successful Syn_ReadMsg; the strings come from the
             // marshalled struct.
-            card.Name = iDCardData.Name.ToString().Trim();
-            card.Sex = iDCardData.Sex.ToString().Trim();
-            card.CardID = iDCardData.IDCardNo.ToString().Trim();
-            card.Nationality = iDCardData.Nation.ToString().Trim();
-            card.Birthday = iDCardData.Born.ToString().Trim();
-            card.Address = iDCardData.Address.ToString().Trim();
-            card.PhotoDirectory = iDCardData.PhotoFileName.ToString().Trim();
+            card.Name = iDCardData.Name.Trim();
+            card.Sex = iDCardData.Sex.Trim();
+            card.CardID = iDCardData.IDCardNo.Trim();
+            card.Nationality = iDCardData.Nation.Trim();
+            card.Birthday = iDCardData.Born.Trim();
+            card.Address = iDCardData.Address.Trim();
+            card.PhotoDirectory = iDCardData.PhotoFileName.Trim();
 
             // The port is closed on success and on each failure path before throwing.
             Syn_ClosePort(1001);//关闭端口
