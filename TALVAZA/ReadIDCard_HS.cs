@@ -79,7 +79,7 @@ namespace TALVAZA
         {
 
             //尝试连接读卡器
-            int intTmp = ReadIDCard_HS.CVRSDK.CVR_InitComm(1001);
+            int intTmp = ReadIDCard_HS.CVRSDK.CVR_InitComm(Port);
 
             // Every failure path closes the port before throwing, so a retry starts from a closed
             // connection.

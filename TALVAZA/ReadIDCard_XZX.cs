@@ -160,28 +160,28 @@ namespace TALVAZA
             Syn_SetNationType(1);
             Syn_SetSexType(1);
             Syn_SetBornType(1);
-            int open_Result = Syn_OpenPort(1001);//1001为读卡器端口
+            int open_Result = Syn_OpenPort(Port);//1001为读卡器端口
 
             // This driver signals success with 0, unlike the other readers which use 1.
             if (open_Result == 0)
             {
                 // The find and select results are not checked; only Syn_ReadMsg decides success.
                 // The short sleeps give the reader time between steps.
-                Syn_StartFindIDCard(1001, PUCIIN, 0);
+                Syn_StartFindIDCard(Port, PUCIIN, 0);
                 System.Threading.Thread.Sleep(10);
-                Syn_SelectIDCard(1001, PUCSN, 0);
+                Syn_SelectIDCard(Port, PUCSN, 0);
                 System.Threading.Thread.Sleep(10);
                 // iIfOpen 0 is passed because the port was already opened above.
-                int syn_read_msg = Syn_ReadMsg(1001, 0, ref iDCardData);//读卡
+                int syn_read_msg = Syn_ReadMsg(Port, 0, ref iDCardData);//读卡
                 if (syn_read_msg != 0)
                 {
-                    Syn_ClosePort(1001);
+                    Syn_ClosePort(Port);
                     throw new Exception("读取身份证失败！");
                 }
             }
             else
             {
-                Syn_ClosePort(1001);//关闭端口
+                Syn_ClosePort(Port);//关闭端口
                 throw new Exception("读卡器连接失败，请先检查连接线！");
             }
             // Fields are read only after a successful Syn_ReadMsg; the strings come from the
@@ -195,7 +195,7 @@ namespace TALVAZA
             card.PhotoDirectory = iDCardData.PhotoFileName.Trim();
 
             // The port is closed on success and on each failure path before throwing.
-            Syn_ClosePort(1001);//关闭端口
+            Syn_ClosePort(Port);//关闭端口
             return card;
         }
 
