@@ -188,10 +188,10 @@ namespace CALDEZO
                 // The vendor fills this with the room number during ReadCard. It is created with
                 // the default capacity, so the buffer size offered to the native side is whatever
                 // StringBuilder starts with.
-                StringBuilder cardno = new StringBuilder();
+                StringBuilder roomNO = new StringBuilder();
                 // The card number is written here through ref by ReadCard, and the erase branch
                 // then passes it on to EraseCard.
-                int num = 0;
+                int cardNO = 0;
                 //初始化
                 i = Init(30, card.Server, card.Username, 0, 0, 5);
                 // A non-zero Init result skips every card call and EndSession. That Init code is
@@ -204,7 +204,7 @@ namespace CALDEZO
                         {
                             // STIME is the begin and end strings joined with no separator. For
                             // example, "201901011200" + "201901021200" gives one 24-character period.
-                            string T = card.BeginTime + card.EndTime;
+                            string s_timestr = card.BeginTime + card.EndTime;
                             // Only "1" issues a new key. Any other Newflag value, including null,
                             // issues a duplicate.
                             if (card.Newflag == "1")
@@ -212,11 +212,11 @@ namespace CALDEZO
                                 // This call throws if Breakfast is null or not an integer, and it
                                 // throws before the result is filled; EndSession still runs. The card
                                 // number is passed as null so the encoder supplies it.
-                                i = NewKey(card.RoomNO, "010203", T, null, null, 1, 0, null, int.Parse(card.Breakfast), null, null, card.Lift, 0);
+                                i = NewKey(card.RoomNO, "010203", s_timestr, null, null, 1, 0, null, int.Parse(card.Breakfast), null, null, card.Lift, 0);
                             }
                             else
                             {
-                                i = DupKey(card.RoomNO, "010203", T, null, null, 1, 0, null, int.Parse(card.Breakfast), null, null, card.Lift, 0);
+                                i = DupKey(card.RoomNO, "010203", s_timestr, null, null, 1, 0, null, int.Parse(card.Breakfast), null, null, card.Lift, 0);
                             }
                         }
 
@@ -225,23 +225,23 @@ namespace CALDEZO
                             // The room is cleared first so that a failed read returns an empty RoomNO
                             // rather than the caller's input.
                             card.RoomNO = "";
-                            i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref num, 0, 0, 0);
+                            i = ReadCard(roomNO, "010203", "", "", "", "", "", "", ref cardNO, 0, 0, 0);
                             // The room is copied only when the vendor wrote something. Trim removes
                             // any padding the encoder adds.
-                            if (cardno.Length > 0)
+                            if (roomNO.Length > 0)
                             {
-                                card.RoomNO = cardno.ToString().Trim();
+                                card.RoomNO = roomNO.ToString().Trim();
                             }
                         }
 
                         if (card.OpenTag == "XK")
                         {
-                            // This read exists only to obtain the card number in num. The card is
+                            // This read exists only to obtain the card number in cardNO. The card is
                             // erased only when the read succeeded; otherwise the read's code is kept.
-                            i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref  num, 0, 0, 0);
+                            i = ReadCard(roomNO, "010203", "", "", "", "", "", "", ref  cardNO, 0, 0, 0);
                             if (i == 0)
                             {
-                                i = EraseCard(num, "", "", "");
+                                i = EraseCard(cardNO, "", "", "");
                             }
                         }
                     }

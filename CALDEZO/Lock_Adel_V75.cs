@@ -133,8 +133,8 @@ namespace CALDEZO
                 if (card.OpenTag == "MK" || card.OpenTag == "RK" || card.OpenTag == "XK")
                 {
 
-                    StringBuilder cardno = new StringBuilder();
-                    int num = 0;
+                    StringBuilder roomNO = new StringBuilder();
+                    int cardNO = 0;
                     //初始化
                     i = Init(30, card.Server, card.Username, 0, 0, 5);
                     // When Init fails, no card operation, beep or EndSession runs, and the Init
@@ -147,7 +147,7 @@ namespace CALDEZO
                             {
                                 // The begin and end strings are concatenated into one STIME argument
                                 // with no separator.
-                                string T = card.BeginTime + card.EndTime;
+                                string s_timestr = card.BeginTime + card.EndTime;
                                 // Any Newflag other than "1", including null, makes a duplicate key.
                                 if (card.Newflag == "1")
                                 {
@@ -155,11 +155,11 @@ namespace CALDEZO
                                     // int, so arguments cannot be copied from the FH335 call order.
                                     // This call throws on a null or non-numeric Breakfast before any
                                     // result is set; EndSession still runs.
-                                    i = NewKey(card.RoomNO, "010203", T, null, null, "06", 1, int.Parse(card.Breakfast), 0, null, null);
+                                    i = NewKey(card.RoomNO, "010203", s_timestr, null, null, "06", 1, int.Parse(card.Breakfast), 0, null, null);
                                 }
                                 else
                                 {
-                                    i = DupKey(card.RoomNO, "010203", T, null, null, "06", 1, int.Parse(card.Breakfast), 0, null, null);
+                                    i = DupKey(card.RoomNO, "010203", s_timestr, null, null, "06", 1, int.Parse(card.Breakfast), 0, null, null);
                                 }
                             }
 
@@ -168,21 +168,21 @@ namespace CALDEZO
                                 // Cleared so that a failed read leaves RoomNO empty rather than
                                 // echoing the input.
                                 card.RoomNO = "";
-                                i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref num, 0, 0);
-                                if (cardno.Length > 0)
+                                i = ReadCard(roomNO, "010203", "", "", "", "", "", "", ref cardNO, 0, 0);
+                                if (roomNO.Length > 0)
                                 {
-                                    card.RoomNO = cardno.ToString().Trim();
+                                    card.RoomNO = roomNO.ToString().Trim();
                                 }
                             }
 
                             if (card.OpenTag == "XK")
                             {
-                                // The read supplies the card number in num for EraseCard. The card is
+                                // The read supplies the card number in cardNO for EraseCard. The card is
                                 // erased only when the read succeeded; otherwise the read's code is kept.
-                                i = ReadCard(cardno, "010203", "", "", "", "", "", "", ref  num, 0, 0);
+                                i = ReadCard(roomNO, "010203", "", "", "", "", "", "", ref  cardNO, 0, 0);
                                 if (i == 0)
                                 {
-                                    i = EraseCard(num, "", "");
+                                    i = EraseCard(cardNO, "", "");
                                 }
                             }
 

@@ -79,17 +79,17 @@ namespace CALDEZO
                                 // keeps the reformatted strings.
                                 card.EndTime = DateTime.ParseExact(card.EndTime, "yyyyMMddHHmm", null).ToString("yyyy-MM-dd HH:mm:ss");
 
-                                // The library writes the card's data into str1.
-                                StringBuilder str1 = new StringBuilder(128);
+                                // The library writes the card's data into cardhexstr.
+                                StringBuilder cardhexstr = new StringBuilder(128);
                                 if (card.Newflag == "1")
                                 {
                                     // The fourth argument is 1 for a new card and 0 for a duplicate.
                                     // Every other byte is the same in both calls.
-                                    i = GuestCard(1, int.Parse(card.CoID), 0, 1, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, str1);
+                                    i = GuestCard(1, int.Parse(card.CoID), 0, 1, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, cardhexstr);
                                 }
                                 else
                                 {
-                                    i = GuestCard(1, int.Parse(card.CoID), 0, 0, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, str1);
+                                    i = GuestCard(1, int.Parse(card.CoID), 0, 0, 0, 1, card.BeginTime, card.EndTime, card.RoomNO, cardhexstr);
                                 }
                                 Thread.Sleep(800);
 

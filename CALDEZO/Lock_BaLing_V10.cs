@@ -63,7 +63,7 @@ namespace CALDEZO
                 {
 
                     // The result of InitSoft is checked together with the port result below.
-                    bool s = InitSoft(card.Path);
+                    bool softInitialized = InitSoft(card.Path);
                     //初始化
                     i = MakeCardOpenPort(int.Parse(card.Port));
                     // This library treats 1 as success, so it is folded into 0, which is what the
@@ -73,7 +73,7 @@ namespace CALDEZO
                         i = 0;
                     }
 
-                    if (s && i == 0)
+                    if (softInitialized && i == 0)
                     {
                         try
                         {
@@ -112,7 +112,7 @@ namespace CALDEZO
                                 //读卡
                                 card.RoomNO = "";
                                 StringBuilder Data1 = new StringBuilder(100);
-                                int num = 0;
+                                int index = 0;
                                 i = decodedata(Data1);
                                 // The card data is parsed only when it was decoded (0 or 1).
                                 if (i == 0 || i == 1)
@@ -120,12 +120,12 @@ namespace CALDEZO
                                     CardData2 = Data1.ToString();
                                     // The fields are found by marker. A missing marker gives -1 and reads
                                     // from index 1. A string that is too short throws.
-                                    num = CardData2.IndexOf("|B");
-                                    card.RoomNO = CardData2.Substring(num + 2, 2);
-                                    num = CardData2.IndexOf("|F");
-                                    card.RoomNO = card.RoomNO + CardData2.Substring(num + 2, 2);
-                                    num = CardData2.IndexOf("|R");
-                                    card.RoomNO = card.RoomNO + CardData2.Substring(num + 2, 5);
+                                    index = CardData2.IndexOf("|B");
+                                    card.RoomNO = CardData2.Substring(index + 2, 2);
+                                    index = CardData2.IndexOf("|F");
+                                    card.RoomNO = card.RoomNO + CardData2.Substring(index + 2, 2);
+                                    index = CardData2.IndexOf("|R");
+                                    card.RoomNO = card.RoomNO + CardData2.Substring(index + 2, 5);
                                 }
 
                             }

@@ -270,10 +270,10 @@ namespace CALDEZO
                             i = ReadCardInfo(dref, ref Info);
                             // This rebuilds the 8-digit format that the card-making path parses. For
                             // example, building 1, floor 2 and room 101 become "01020101".
-                            string j1 = Info.nBuildingID.ToString().PadLeft(2, '0');
-                            string j2 = Info.nFloorID.ToString().PadLeft(2, '0');
-                            string j3 = Info.nRoomID.ToString().PadLeft(4, '0');
-                            card.RoomNO = j1 + j2 + j3;
+                            string building = Info.nBuildingID.ToString().PadLeft(2, '0');
+                            string floor = Info.nFloorID.ToString().PadLeft(2, '0');
+                            string room = Info.nRoomID.ToString().PadLeft(4, '0');
+                            card.RoomNO = building + floor + room;
                         }
 
                         if (card.OpenTag == "XK")

@@ -72,19 +72,19 @@ namespace CALDEZO
                     {
                         strOper = "";
                         string roomNO = "";
-                        int s = 0;
+                        int index = 0;
                         // The library writes the whole card record into buffer (256 characters).
                         r = ReadData(buffer, "", 1);
                         if (buffer.Length > 0)
                         {
                             strOper = buffer.ToString().Trim();
-                            s = strOper.IndexOf("R");
+                            index = strOper.IndexOf("R");
                             // This takes the 10 characters after the first "R" and keeps the text
                             // before the next "|". It throws if fewer than 10 characters follow
                             // the "R", or if no "|" lies in that window.
-                            roomNO = strOper.Substring(s + 1, 10);
-                            s = roomNO.IndexOf("|");
-                            card.RoomNO = roomNO.Substring(0, s);
+                            roomNO = strOper.Substring(index + 1, 10);
+                            index = roomNO.IndexOf("|");
+                            card.RoomNO = roomNO.Substring(0, index);
                         }
                     }
                     if (card.OpenTag == "XK")//清卡

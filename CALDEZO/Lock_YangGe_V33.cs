@@ -35,7 +35,7 @@ namespace CALDEZO
             // These buffers have capacity 100 and receive the card serial and room number from the
             // library.
             StringBuilder cardCode = new StringBuilder(100);
-            StringBuilder roomNO_ = new StringBuilder(100);
+            StringBuilder roomNO = new StringBuilder(100);
 
             if (card.OpenTag == "MK" || card.OpenTag == "RK" || card.OpenTag == "XK")
             {
@@ -77,10 +77,10 @@ namespace CALDEZO
                         int flag = 0;
                         StringBuilder StartTime = new StringBuilder(100);
                         StringBuilder endTime = new StringBuilder(100);
-                        r = TP_ReadGuestCardEx(cardCode, roomNO_, StartTime, endTime, ref flag);
-                        if (roomNO_.Length > 0)
+                        r = TP_ReadGuestCardEx(cardCode, roomNO, StartTime, endTime, ref flag);
+                        if (roomNO.Length > 0)
                         {
-                            card.RoomNO = roomNO_.ToString();
+                            card.RoomNO = roomNO.ToString();
                         }
                     }
                     if (card.OpenTag == "XK")//清卡
@@ -101,7 +101,7 @@ namespace CALDEZO
                 {
                     dataResult.resultData = card;
                     dataResult.resultStauts = 999;
-                    dataResult.resultDesc = "调试模式：锁号：" + roomNO_.ToString();
+                    dataResult.resultDesc = "调试模式：锁号：" + roomNO.ToString();
                 }
                 else
                 {

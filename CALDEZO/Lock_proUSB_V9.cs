@@ -49,7 +49,7 @@ namespace CALDEZO
  
                 // This 128-byte buffer receives card data on a read and is passed unchanged to the
                 // erase call.
-                byte[] temp = new byte[128];
+                byte[] carddata = new byte[128];
 
                 // Any other tag returns a DataResult with no status set.
                 if (card.OpenTag == "MK" || card.OpenTag == "RK" || card.OpenTag == "XK")
@@ -63,17 +63,17 @@ namespace CALDEZO
                         {
                             //制卡
                             card.EndTime = card.EndTime.Substring(2, 10);
-                            // The library writes the card's data into str1.
-                            StringBuilder str1 = new StringBuilder(128);
+                            // The library writes the card's data into cardhexstr.
+                            StringBuilder cardhexstr = new StringBuilder(128);
                             if (card.Newflag == "1")
                             {
                                 // The third byte is 1 for a new card and 0 for a duplicate. The
                                 // stay end is the only time passed, and it is the sliced EndTime.
-                                i = WriteGuestCardA(int.Parse(card.CoID), 0, 1, 0, card.EndTime, card.RoomNO, str1);
+                                i = WriteGuestCardA(int.Parse(card.CoID), 0, 1, 0, card.EndTime, card.RoomNO, cardhexstr);
                             }
                             else
                             {
-                                i = WriteGuestCardA(int.Parse(card.CoID), 0, 0, 0, card.EndTime, card.RoomNO, str1);
+                                i = WriteGuestCardA(int.Parse(card.CoID), 0, 0, 0, card.EndTime, card.RoomNO, cardhexstr);
                             }
                         }
 
@@ -84,7 +84,7 @@ namespace CALDEZO
                             byte[] lockno = new byte[50];
                             // CoID must parse as an integer or this call throws. The lock number
                             // comes back as bytes in lockno.
-                            i = GetGuestCardinfoA(int.Parse(card.CoID), temp, lockno);
+                            i = GetGuestCardinfoA(int.Parse(card.CoID), carddata, lockno);
                             //转化为区间码
                             for (int j = 0; j < 6; j++)
                                 card.RoomNO = card.RoomNO + ((Char)lockno[j]).ToString();
@@ -93,7 +93,7 @@ namespace CALDEZO
                         if (card.OpenTag == "XK")
                         {
                             //清卡
-                            i = CardEraseA(int.Parse(card.CoID), temp);
+                            i = CardEraseA(int.Parse(card.CoID), carddata);
 
                         }
 
